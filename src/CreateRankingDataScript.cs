@@ -135,6 +135,11 @@ public class CreateRankingDataScript : MonoBehaviour {
     }
 
     //取到数据表
+    internal void loadingData()
+    {
+        loadingData(HighServiceScores.instance.scoreMapList, HighServiceScores.instance.scoreMapList.Count, HighServiceScores.instance.myscoremap);
+    }
+
     internal void loadingData(System.Collections.ArrayList scoreMapList, int countData,ScoreMap myscoremap)
     {
         // An empty list returns early, so the old rows and the player's entry stay as they were.

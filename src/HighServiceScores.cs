@@ -75,7 +75,7 @@ public class HighServiceScores : MonoBehaviour
 				
 				if(i > rankingNumber)
 				{
-					return;
+					break;
 				}
 			}
 			
