@@ -64,11 +64,18 @@ public static class Scenes
 		if (!ranking) return;
 		Console.WriteLine("ranking camera " + (ranking.rankingCamera.enabled ? "on" : "off") + ", guiPlayer " + (ranking.guiPlayer.activeSelf ? "shown" : "hidden"));
 		Console.WriteLine("page message: " + ranking.pageMessageLable.text);
-		foreach (Transform row in ranking.table)
-			Console.WriteLine("row: " + string.Join(" | ", row.gameObject.GetComponentsInChildren<UILabel>().Select(l => l.text)));
-		Console.WriteLine("player: " + ranking.useRanking.text + " | " + ranking.useName.text + " | " + ranking.useScore.text);
+		foreach (var row in Rows()) Console.WriteLine("row: " + row);
+		Console.WriteLine("player: " + Player());
 		Console.WriteLine("table y " + ranking.table.localPosition.y);
 	}
+
+	// Each row of the ranking table, its labels joined by " | ".
+	public static string[] Rows()
+	{
+		return ranking.table.Cast<Transform>().Select(t => string.Join(" | ", t.gameObject.GetComponentsInChildren<UILabel>().Select(l => l.text))).ToArray();
+	}
+
+	public static string Player() { return ranking.useRanking.text + " | " + ranking.useName.text + " | " + ranking.useScore.text; }
 
 	static void Run(int frames)
 	{

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.Linq;
 using System.Net;
 using System.Net.Http;
 using System.Net.Sockets;
@@ -51,19 +50,12 @@ public class GameTests : IDisposable
 		return Scenes.ranking;
 	}
 
-	static string[] Rows(CreateRankingDataScript r)
-	{
-		return r.table.Cast<Transform>().Select(t => string.Join(" ", t.gameObject.GetComponentsInChildren<UILabel>().Select(l => l.text))).ToArray();
-	}
-
-	static string Player(CreateRankingDataScript r) { return r.useRanking.text + " " + r.useName.text + " " + r.useScore.text; }
-
 	CreateRankingDataScript Opened()
 	{
 		var r = GamePlay("5_Eve;0", "1_Bob|300");
 		r.scoreText.text = "250.4";
 		r.gameObject.SendMessage("openRanking");
-		Until(() => Rows(r).Length == 2);
+		Until(() => Scenes.Rows().Length == 2);
 		return r;
 	}
 
@@ -125,12 +117,12 @@ public class GameTests : IDisposable
 	public void BoardOnStartShowsRankedRowsAndThePlayer()
 	{
 		var r = GamePlay("2_Ann;120", "1_Bob|300", "2_Ann|500", "3_Cy|100");
-		Assert.Equal(new[] { "1 Ann 500", "2 Bob 300", "3 Cy 100" }, Rows(r));
+		Assert.Equal(new[] { "1 | Ann | 500", "2 | Bob | 300", "3 | Cy | 100" }, Scenes.Rows());
 		Assert.Equal("Article 3 the data", r.pageMessageLable.text);
-		Assert.Equal("1 Ann 500", Player(r));
+		Assert.Equal("1 | Ann | 500", Scenes.Player());
 
 		r = GamePlay("9_Zed;77");
-		Assert.Equal("NoRanking Zed 120", Player(r));
+		Assert.Equal("NoRanking | Zed | 120", Scenes.Player());
 	}
 
 	[Fact]
@@ -141,8 +133,8 @@ public class GameTests : IDisposable
 		Application.LoadLevel("GamePlay");
 		GameObject.Find("HighServiceScores").GetComponent<HighServiceScores>().rankingNumber = 1;
 		Until(() => Scenes.ranking.pageMessageLable.text == "Article 4 the data");
-		Assert.Equal(new[] { "1 A 400" }, Rows(Scenes.ranking));
-		Assert.Equal("4 D 100", Player(Scenes.ranking));
+		Assert.Equal(new[] { "1 | A | 400" }, Scenes.Rows());
+		Assert.Equal("4 | D | 100", Scenes.Player());
 	}
 
 	[Fact]
@@ -151,8 +143,8 @@ public class GameTests : IDisposable
 		var r = Opened();
 		Assert.True(r.rankingCamera.enabled);
 		Assert.False(r.guiPlayer.activeSelf);
-		Assert.Equal(new[] { "1 Bob 300", "2 Eve 250" }, Rows(r));
-		Assert.Equal("2 Eve 250", Player(r));
+		Assert.Equal(new[] { "1 | Bob | 300", "2 | Eve | 250" }, Scenes.Rows());
+		Assert.Equal("2 | Eve | 250", Scenes.Player());
 	}
 
 	[Fact]

@@ -25,10 +25,9 @@ public static class Dreamlo
 	{
 		var path = context.Request.Url.AbsolutePath.Split('/').Select(WebUtility.UrlDecode).ToArray();
 		string body = "";
-		int score = 0;
 		lock (board)
 		{
-			if (path.Length == 6 && path[3] == "add-pipe" && int.TryParse(path[5], out score))
+			if (path.Length == 6 && path[3] == "add-pipe" && int.TryParse(path[5], out var score))
 				board[path[4]] = board.TryGetValue(path[4], out var old) ? Math.Max(old, score) : score;
 			else if (path.Length != 4 || path[3] != "pipe")
 				context.Response.StatusCode = 404;
