@@ -60,7 +60,7 @@ public class HighServiceScores : MonoBehaviour
 	{
 		scoreMapList.Clear();
 		
-		string[] entries = textstr.Trim().Split('\n');
+		string[] entries = textstr.Trim().Split(new char[] { '\n' }, StringSplitOptions.RemoveEmptyEntries);
 		int maxNames = entries.Length;
 		for(int i = 0 ; i < entries.Length ; i++)
 		{
@@ -118,8 +118,8 @@ public class HighServiceScores : MonoBehaviour
 		
 		string data = decoder.GetString(pt, 0, pt.Length);
 		
-    	myRankingName = data.Split(';')[0];
-		myScore = float.Parse(data.Split(';')[1]);
+    	myRankingName = data.Remove(data.LastIndexOf(';'));
+		myScore = float.Parse(data.Substring(data.LastIndexOf(';') + 1));
 		
 		return true;
 	}

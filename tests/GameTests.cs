@@ -103,14 +103,14 @@ public class GameTests : IDisposable
 	{
 		var r = GamePlay(null, "1_Bob|300");
 		r.gameObject.SendMessage("openRanking");
-		GUI.typed = "Ann";
+		GUI.typed = "Ann;Lee";
 		GUI.clicked = "OK";
 		Host.Frame();
 		Assert.False(r.rankingCamera.enabled);
-		Assert.Matches("^[0-9]+_Ann;120$", File.ReadAllText(save));
+		Assert.Matches("^[0-9]+_Ann;Lee;120$", File.ReadAllText(save));
 		HighServiceScores.instance.myRankingName = "";
 		Assert.True(HighServiceScores.instance.loadFile());
-		Assert.EndsWith("_Ann", HighServiceScores.instance.myRankingName);
+		Assert.EndsWith("_Ann;Lee", HighServiceScores.instance.myRankingName);
 	}
 
 	[Fact]
