@@ -140,7 +140,7 @@ public class CreateRankingDataScript : MonoBehaviour {
         loadingData(HighServiceScores.instance.scoreMapList, HighServiceScores.instance.scoreMapList.Count, HighServiceScores.instance.myscoremap);
     }
 
-    internal void loadingData(System.Collections.ArrayList scoreMapList, int countData,ScoreMap myscoremap)
+    internal void loadingData(ArrayList scoreMapList, int countData,ScoreMap myscoremap)
     {
         // An empty list returns early, so the old rows and the player's entry stay as they were.
         if (scoreMapList.Count <= 0) return;
@@ -158,8 +158,7 @@ public class CreateRankingDataScript : MonoBehaviour {
             obj.GetComponent<UIDragPanelContents>().draggablePanel = dpContents;
             //取到更新控件 
             UILabel[] trlables = obj.GetComponentsInChildren<UILabel>();
-            ScoreMap scoremap = new ScoreMap();
-            scoremap = (ScoreMap)scoreMapList[i];
+            ScoreMap scoremap = (ScoreMap)scoreMapList[i];
             foreach (UILabel lable in trlables)
             {
                 if (lable.name == "mingci")
@@ -170,7 +169,7 @@ public class CreateRankingDataScript : MonoBehaviour {
                 {
                     // Names are expected to carry the "time_" prefix; a name with no underscore
                     // makes index 1 throw.
-                    lable.text = scoremap.name.Split('_')[1].ToString();
+                    lable.text = scoremap.name.Split('_')[1];
                 }
                 else if (lable.name == "score")
                 {
@@ -184,7 +183,7 @@ public class CreateRankingDataScript : MonoBehaviour {
          if (myscoremap != null)
          {
              useRanking.text = myscoremap.ranking.ToString();
-             useName.text = myscoremap.name.Split('_')[1].ToString();
+             useName.text = myscoremap.name.Split('_')[1];
              useScore.text = myscoremap.score.ToString();
          }
          else
