@@ -69,7 +69,7 @@ public class HighServiceScores : MonoBehaviour
 			scmap.name = entries[i].Split('|')[0];
 			scmap.score = float.Parse(entries[i].Split('|')[1]);
 			
-			if(myRankingName == entries[i].Split('|')[0] || entries[i].Split('|')[0].Equals(myRankingName))
+			if(myRankingName == entries[i].Split('|')[0])
 			{
 				myscoremap = scmap;
 				
@@ -111,12 +111,10 @@ public class HighServiceScores : MonoBehaviour
 		string fileName = SaveDataPath(FILE_SAVEDATA);
 		if(!File.Exists(fileName)) return false;
 		
-		byte[] pt = File.ReadAllBytes(fileName);
-		if(pt == null) return false;
+		byte[] bytes = File.ReadAllBytes(fileName);
+		if(bytes == null) return false;
 		
-		Encoding decoder = Encoding.UTF8;
-		
-		string data = decoder.GetString(pt, 0, pt.Length);
+		string data = Encoding.UTF8.GetString(bytes, 0, bytes.Length);
 		
     	myRankingName = data.Remove(data.LastIndexOf(';'));
 		myScore = float.Parse(data.Substring(data.LastIndexOf(';') + 1));
@@ -137,11 +135,11 @@ public class HighServiceScores : MonoBehaviour
 			if (File.Exists(fileName))
 				File.Delete(fileName);
 			
-			byte[] encrypted = System.Text.Encoding.UTF8.GetBytes(sb.ToString());
+			byte[] bytes = Encoding.UTF8.GetBytes(sb.ToString());
 			
 			using (FileStream fs = File.OpenWrite(fileName))
 			{
-				fs.Write(encrypted, 0, encrypted.Length);
+				fs.Write(bytes, 0, bytes.Length);
 				fs.Flush();
 				fs.Close();
 			}
