@@ -69,7 +69,7 @@ public class HighServiceScores : MonoBehaviour
 			scmap.name = entries[i].Split('|')[0];
 			scmap.score = float.Parse(entries[i].Split('|')[1]);
 			
-			if(myRankingName == entries[i].Split('|')[0])
+			if(myRankingName == scmap.name)
 			{
 				myscoremap = scmap;
 				
